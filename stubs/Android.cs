@@ -40,7 +40,6 @@ public class Context {
     public static Context App = new();
     public static List<Intent> Atividades = new();
     public static Dictionary<Type, Service> Servicos = new();
-    static int _inicios;
     public Context? ApplicationContext => App;
     public string? PackageName => "norvovik.setup";
     public PackageManager? PackageManager => new();
@@ -51,7 +50,7 @@ public class Context {
     public void StartService(Intent intent) {
         var t = intent.Component!;
         if (!Servicos.TryGetValue(t, out var s)) { Servicos[t] = s = (Service)Activator.CreateInstance(t)!; s.OnCreate(); }
-        s.OnStartCommand(intent, 0, ++_inicios);
+        s.OnStartCommand(intent, 0, 1);
     }
 }
 }
@@ -106,7 +105,7 @@ public static class FileProvider {
 
 namespace Java.IO { public class File(string path) { public string AbsolutePath => path; } }
 
-// Each unit's value is its length in milliseconds.
+// Values are lengths in ms.
 namespace Java.Util.Concurrent { public enum TimeUnit : long { Milliseconds = 1, Hours = 3_600_000 } }
 
 namespace AndroidX.Work {
@@ -123,14 +122,13 @@ public class Constraints {
 }
 public class PeriodicWorkRequest {
     public Type WorkerClass = null!;
-    public TimeSpan Interval;
+    public TimeSpan Interval, Backoff;
     public Constraints? Constraints;
-    // Runs the work once, as when it is due.
     public ListenableWorker.Result Executar(Context ctx) => ((Worker)Activator.CreateInstance(WorkerClass, ctx, new WorkerParameters())!).DoWork();
     public class Builder : PeriodicWorkRequest {
         public Builder(Type worker, long intervalo, TimeUnit u) { WorkerClass = worker; Interval = TimeSpan.FromMilliseconds(intervalo * (long)u); }
         public Builder SetConstraints(Constraints c) { Constraints = c; return this; }
-        public Builder SetBackoffCriteria(BackoffPolicy p, long atraso, TimeUnit u) => this;
+        public Builder SetBackoffCriteria(BackoffPolicy p, long atraso, TimeUnit u) { Backoff = TimeSpan.FromMilliseconds(atraso * (long)u); return this; }
         public PeriodicWorkRequest Build() => this;
     }
 }

@@ -66,7 +66,7 @@ public class UpdateTests : IDisposable
         var n = Context.Atividades.Count + 2;
         new MainActivity().Abrir();
         var r = trabalhos[UpdateScheduler.WorkName];
-        Assert.Equal((typeof(UpdateWorker), 24.0, NetworkType.Connected), (r.WorkerClass, r.Interval.TotalHours, r.Constraints.RequiredNetworkType));
+        Assert.Equal((typeof(UpdateWorker), 24.0, NetworkType.Connected, 10.0), (r.WorkerClass, r.Interval.TotalHours, r.Constraints.RequiredNetworkType, r.Backoff.TotalSeconds));
         UpdateScheduler.Agendar(Context.App);
         Assert.Same(r, trabalhos[UpdateScheduler.WorkName]);
 
