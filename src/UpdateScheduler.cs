@@ -57,7 +57,7 @@ public class UpdateWorker : AndroidX.Work.Worker
             // The Setup check only reports errors; only the player check's result decides retry or
             // success.
             try { UpdateChecker.VerificarEInstalarSetupAsync(ApplicationContext!, null).GetAwaiter().GetResult(); }
-            catch (Exception ex) { try { Sentry.SentrySdk.CaptureException(ex); } catch { } }
+            catch (Exception ex) { try { SentrySdk.CaptureException(ex); } catch { } }
 
             var r = UpdateChecker.VerificarEInstalarAsync(ApplicationContext!, null).GetAwaiter().GetResult();
             // No network and failure ask for a retry with backoff; already current or install
@@ -71,7 +71,7 @@ public class UpdateWorker : AndroidX.Work.Worker
         }
         catch (Exception ex)
         {
-            try { Sentry.SentrySdk.CaptureException(ex); } catch { }
+            try { SentrySdk.CaptureException(ex); } catch { }
             return ListenableWorker.Result.InvokeRetry();
         }
     }
