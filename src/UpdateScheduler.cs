@@ -43,7 +43,7 @@ public static class UpdateScheduler
 }
 
 [Android.Runtime.Preserve(AllMembers = true)]   // não pode ser podada pelo trimmer
-public class UpdateWorker : AndroidX.Work.Worker
+public class UpdateWorker : Worker
 {
     public UpdateWorker(Context context, WorkerParameters workerParams)
         : base(context, workerParams)
